@@ -1,0 +1,19 @@
+using Serilog;
+
+namespace Valtatia.WasteManagementSystem.RfidProcessing;
+
+/// <summary>
+/// Numeric values are explicit; keep them stable when adding members.
+/// </summary>
+public enum AuditResult
+{
+	NoChange = 0,
+	Arrived = 1,
+	Departed = 2
+}
+
+public enum TagState
+{
+	Present = 0,
+	Absent = 1
+}
