@@ -42,6 +42,7 @@ namespace Valtatia.WasteManagementSystem
         public DbSet<WasteType> WasteTypes { get; set; }
         public DbSet<WasteItem> WasteItems { get; set; }
         public DbSet<BinColour> BinColours { get; set; }
+        public DbSet<DisposalEvent> DisposalEvents { get; set; }
 
         protected override void OnModelCreating(ModelBuilder modelBuilder)
         {
@@ -56,8 +57,9 @@ namespace Valtatia.WasteManagementSystem
             modelBuilder.Entity<ApplicationUser>().HasMany(x => x.ApplicationUserPermissions).WithOne(x => x.ApplicationUser).OnDelete(DeleteBehavior.NoAction);
             modelBuilder.Entity<ApplicationUser>().HasMany(x => x.ProcessedByWasteItems).WithOne(x => x.ProcessedBy).OnDelete(DeleteBehavior.NoAction);
             // Seeded administrator with key 1; the permission seed below refers to this key, so
-            // the two must change together.
-            modelBuilder.Entity<ApplicationUser>().HasData(new ApplicationUser() { Id = 1, Username = "ValtatiaAdmin", HashedPassword = "<ADMIN_PASSWORD_HASH>", Active = true });
+            // the two must change together. The hash is of "password", the value a reset gives, so
+            // the first login must be followed by a password change.
+            modelBuilder.Entity<ApplicationUser>().HasData(new ApplicationUser() { Id = 1, Username = "ValtatiaAdmin", HashedPassword = "AQAAAAIAAYagAAAAEN0vhtE0NtMnAFs/yuva2GfscsvCgX8HUlePTvyIzsOTaWvqQSxfmeJ6f5pQ0e+sDA==", Active = true });
             modelBuilder.Entity<Permission>().Property(x => x.Label).IsRequired(true);
             modelBuilder.Entity<Permission>().HasMany(x => x.ApplicationUserPermissions).WithOne(x => x.Permission).OnDelete(DeleteBehavior.NoAction);
             // Permission rows mirror the enum: Id is the numeric value and Label the member name,

@@ -22,6 +22,8 @@ public class WasteItem : DomainEntity, ISoftDeletable
 
     public int? NumberOfLoads { get; set; }
 
+    public int? ItemCount { get; set; }
+
     public decimal? DisposalCharge { get; set; }
 
     public Tenant? Tenant { get; set; }

@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 using Valtatia.WasteManagementSystem.Contracts.v1.Request;
 using Valtatia.WasteManagementSystem.Contracts.v1.DataTypes;
 using Valtatia.WasteManagementSystem.Domain;
-using Valtatia.WasteManagementSystem.Exceptions;
 using System.Security.Claims;
 
 namespace Valtatia.WasteManagementSystem.Services

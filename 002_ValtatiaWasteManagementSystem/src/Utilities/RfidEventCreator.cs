@@ -169,7 +169,7 @@ public class RfidEventCreator
             PropertyNamingPolicy = JsonNamingPolicy.CamelCase
         };
 
-        RfidActivityMessage message = new RfidActivityMessage() { Event = eventType, TenantShortName = tenantShortName, WasteBins = wasteBins };
+        RfidActivityMessage message = new RfidActivityMessage() { Event = eventType, TenantShortName = tenantShortName, ForkliftRegistration = "Unknown", WasteBins = wasteBins };
         return JsonSerializer.Serialize(message, options);
     }
 }

@@ -1,4 +1,3 @@
-using Valtatia.WasteManagementSystem.Data.Context;
 using Valtatia.WasteManagementSystem.Domain;
 using FluentValidation;
 using Microsoft.EntityFrameworkCore;

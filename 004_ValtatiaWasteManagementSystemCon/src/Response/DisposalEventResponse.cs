@@ -122,6 +122,8 @@ public class GetDisposalEventsResponse
 
         public string? Name { get; set; }
 
+        public string? ShortName { get; set; }
+
         public bool? Billable { get; set; }
 
         public bool Active { get; set; }

@@ -1,6 +1,6 @@
 using Valtatia.WasteManagementSystem.Domain;
 using Valtatia.WasteManagementSystem.Queries.V1;
-using Valtatia.Api.Common.CQRS.Commands;
+using Valtatia.WasteManagementSystem.CQRS.Commands;
 using FluentResults;
 using Microsoft.Data.SqlClient;
 using Serilog;

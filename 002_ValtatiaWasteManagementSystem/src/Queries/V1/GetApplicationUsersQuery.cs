@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Valtatia.Api.Common.CQRS.Queries;
+using Valtatia.WasteManagementSystem.CQRS.Queries;
 using Valtatia.WasteManagementSystem.Contracts.v1.Response;
 using Microsoft.EntityFrameworkCore;
 

@@ -1,7 +1,7 @@
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
-using Valtatia.Api.Common.CQRS.Queries;
+using Valtatia.WasteManagementSystem.CQRS.Queries;
 using Valtatia.WasteManagementSystem.Contracts.v1.Response;
 using Microsoft.EntityFrameworkCore;
 using Spreadsheet = DocumentFormat.OpenXml.Spreadsheet;

@@ -1,4 +1,4 @@
-using Valtatia.Api.Common.CQRS.Queries;
+using Valtatia.WasteManagementSystem.CQRS.Queries;
 using Valtatia.WasteManagementSystem.Contracts.v1.Response;
 using Microsoft.EntityFrameworkCore;
 
@@ -14,7 +14,7 @@ public class GetForkliftOperatorsQuery : IDispatchableQuery<GetForkliftOperators
     }
 
     /// <summary>
-    /// Lists active users holding the ManageForklifts permission, excluding the ValtatiaAdmin
+    /// Lists active users holding the CanOperateForklift permission, excluding the ValtatiaAdmin
     /// account by exact username match.
     /// </summary>
     public async Task<GetForkliftOperatorsResponse> DispatchAsync()
@@ -23,7 +23,7 @@ public class GetForkliftOperatorsQuery : IDispatchableQuery<GetForkliftOperators
         // projection does not use.
         var users = await _dbContext.ApplicationUsers
             .Include(u => u.ApplicationUserPermissions)
-            .Where(u => u.Active && u.Username != "ValtatiaAdmin" && u.ApplicationUserPermissions.Any(p => p.PermissionId == (int)Contracts.v1.DataTypes.PermissionsEnum.ManageForklifts))
+            .Where(u => u.Active && u.Username != "ValtatiaAdmin" && u.ApplicationUserPermissions.Any(p => p.PermissionId == (int)Contracts.v1.DataTypes.PermissionsEnum.CanOperateForklift))
             .ToListAsync();
 
         return new GetForkliftOperatorsResponse() {

@@ -1,4 +1,4 @@
-using Valtatia.Api.Common.CQRS.Queries;
+using Valtatia.WasteManagementSystem.CQRS.Queries;
 using Valtatia.WasteManagementSystem.Contracts.v1.Response;
 using Microsoft.EntityFrameworkCore;
 

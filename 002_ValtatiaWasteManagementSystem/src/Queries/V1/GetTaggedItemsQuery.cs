@@ -1,4 +1,4 @@
-using Valtatia.Api.Common.CQRS.Queries;
+using Valtatia.WasteManagementSystem.CQRS.Queries;
 using Valtatia.WasteManagementSystem.Domain;
 using Valtatia.WasteManagementSystem.RfidProcessing;
 using Microsoft.EntityFrameworkCore;
