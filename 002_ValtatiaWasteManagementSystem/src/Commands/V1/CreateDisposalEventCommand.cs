@@ -57,6 +57,7 @@ public class CreateDisposalEventCommand(WasteManagementSystemContext dbContext, 
         
         var wasteItems = wasteItemRequests.Select(x => new WasteItem
         {
+            ArrivalTime = _createDisposalEventRequest.StartDateTime,
             Comment = x.Comment,
             DisposalCharge = x.DisposalCharge,
             ItemCount = x.ItemCount,

@@ -36,12 +36,12 @@ public class GetBillingReportQueryFile(WasteManagementSystemContext dbContext) :
         // Deduplication
         foreach (var r in _results)
         {
-            // Rows are merged only when the processed date, the hour-minute text, lease, client
+            // Rows are merged only when the processed date, the 24-hour hour-minute text, lease, client
             // and waste type all match. The key is built from the raw ProcessedTime, while the
             // sheet shows the local time (line 98).
             var key = string.Join("|",
                 r.ProcessedTime.ToString("dd/MM/yyy"),
-                r.ProcessedTime.ToString("hhmm"),
+                r.ProcessedTime.ToString("HHmm"),
                 r.LeaseCode,
                 r.ClientCode,
                 r.WasteType
@@ -105,7 +105,7 @@ public class GetBillingReportQueryFile(WasteManagementSystemContext dbContext) :
             foreach (var item in resultProcessed.Values)
             {
                 SetMergedCells(worksheetPart, row, "A", "B", $"{item.ProcessedTime.ToLocalTime():dd/MM/yyyy}");
-                SetMergedCells(worksheetPart, row, "C", "F", $"{item.ProcessedTime.ToLocalTime():hhmm}");
+                SetMergedCells(worksheetPart, row, "C", "F", $"{item.ProcessedTime.ToLocalTime():HHmm}");
                 SetMergedCells(worksheetPart, row, "G", "G", item.ClientCode);
                 SetMergedCells(worksheetPart, row, "H", "I", item.LeaseCode);
                 SetMergedCells(worksheetPart, row, "J", "M", item.WasteType);

@@ -38,6 +38,7 @@ public class GetCompletedWasteItemsQuery : IDispatchableQuery<GetWasteItemsRespo
             .Include(x => x.WasteBin).ThenInclude(x => x.BinColour)
             .Include(x => x.WasteType)
             .Include(x => x.Tenant)
+            .Include(x => x.ProcessedBy)
             .Where(x => x.ProcessedTime != null);
 
         // Without SetParameters both bounds stay null and every processed item is returned.
