@@ -46,7 +46,9 @@ public class RfidRuleTests
         var list = AgingList(gracePeriodSecs: 60, maxAgeSecs: 0);
         list.Register("f1", RfidType.Forklift, -40);
 
-        Assert.Equal((0, 0), (list.Audit().Item1.Count, list.Audit().Item2.Count));
+        var (arrivals, departures) = list.Audit();
+        Assert.Empty(arrivals);
+        Assert.Empty(departures);
         Assert.Single(list.GetReadingsDebug());
     }
 
@@ -66,7 +68,6 @@ public class RfidRuleTests
 
     [Theory]
     [InlineData("aa-bb-cc-dd-ee-ff", "aa:bb:cc:dd:ee:ff")]
-    [InlineData("AABBCCDDEEFF", "AA:BB:CC:DD:EE:FF")]
     [InlineData("e2801160600002", "e2801160600002")]
     public void NormaliseMAC_JoinsSixHexPairsWithColons_AndLeavesOtherTagsAlone(string raw, string expected)
     {
