@@ -57,8 +57,8 @@ namespace Valtatia.WasteManagementSystem
             modelBuilder.Entity<ApplicationUser>().HasMany(x => x.ApplicationUserPermissions).WithOne(x => x.ApplicationUser).OnDelete(DeleteBehavior.NoAction);
             modelBuilder.Entity<ApplicationUser>().HasMany(x => x.ProcessedByWasteItems).WithOne(x => x.ProcessedBy).OnDelete(DeleteBehavior.NoAction);
             // Seeded administrator with key 1; the permission seed below refers to this key, so
-            // the two must change together. The hash is of "password", the value a reset gives, so
-            // the first login must be followed by a password change.
+            // the two must change together. The hash is of "password", a default that must be
+            // changed after the first login.
             modelBuilder.Entity<ApplicationUser>().HasData(new ApplicationUser() { Id = 1, Username = "ValtatiaAdmin", HashedPassword = "AQAAAAIAAYagAAAAEN0vhtE0NtMnAFs/yuva2GfscsvCgX8HUlePTvyIzsOTaWvqQSxfmeJ6f5pQ0e+sDA==", Active = true });
             modelBuilder.Entity<Permission>().Property(x => x.Label).IsRequired(true);
             modelBuilder.Entity<Permission>().HasMany(x => x.ApplicationUserPermissions).WithOne(x => x.Permission).OnDelete(DeleteBehavior.NoAction);

@@ -1,5 +1,6 @@
 using System.Net;
 using System.Net.Http.Json;
+using System.Text.Json;
 using Valtatia.WasteManagementSystem.Contracts.v1.Response;
 
 namespace Valtatia.WasteManagementSystem.Tests;
@@ -29,7 +30,11 @@ public class UserJobTests(ServiceFactory factory)
         await admin.PostOkAsync("/api/v1/application-users", new { Username = "clerk", Password = "pw", Permissions = new[] { new { PermissionId = 9 } } });
         var clerk = (await admin.GetAsync<GetApplicationUsersResponse>("/api/v1/application-users")).ApplicationUsers.Single(u => u.Username == "clerk");
         Assert.Equal(["CanEditWasteItems"], clerk.Permissions.Select(p => p.Label));
-        Assert.True((await admin.GetAsync<GetApplicationUserResponse>($"/api/v1/application-users/{clerk.Id}")).Active);
+        var single = await admin.GetAsync($"/api/v1/application-users/{clerk.Id}");
+        var read = await single.Content.ReadFromJsonAsync<GetApplicationUserResponse>();
+        Assert.True(read!.Active);
+        Assert.Equal(["CanEditWasteItems"], read.Permissions.Select(p => p.Label));
+        Assert.DoesNotContain("AQAAAA", await single.Content.ReadAsStringAsync());
 
         // A username differing only by case is taken.
         Assert.Equal(HttpStatusCode.BadRequest, (await admin.PostAsJsonAsync("/api/v1/application-users", new { Username = "CLERK", Password = "pw" })).StatusCode);
@@ -53,13 +58,15 @@ public class UserJobTests(ServiceFactory factory)
         await admin.PostOkAsync("/api/v1/application-users", new { Username = "driver", Password = "first" });
         var id = (await admin.GetAsync<GetApplicationUsersResponse>("/api/v1/application-users")).ApplicationUsers.Single(u => u.Username == "driver").Id;
 
-        Assert.Equal(HttpStatusCode.OK, (await admin.PutAsync($"/api/v1/application-users/{id}/reset-password", null)).StatusCode);
-        var driver = await factory.LoginAsync("driver", "password");
+        // The reset answers a new random password; the old default no longer signs in.
+        var reset = (await (await admin.PutAsync($"/api/v1/application-users/{id}/reset-password", null)).Content.ReadFromJsonAsync<JsonElement>()).EnumerateObject().Single().Value.GetString()!;
+        Assert.Equal(HttpStatusCode.Unauthorized, (await factory.CreateClient().PostAsJsonAsync("/api/v1/auth/login", new { Username = "driver", Password = "password" })).StatusCode);
+        var driver = await factory.LoginAsync("driver", reset);
 
         // Without an Id the signed-in user's own password is changed.
-        Assert.Equal(HttpStatusCode.OK, (await driver.PutAsJsonAsync("/api/v1/application-users/change-password", new { OldPassword = "password", NewPassword = "second" })).StatusCode);
+        Assert.Equal(HttpStatusCode.OK, (await driver.PutAsJsonAsync("/api/v1/application-users/change-password", new { OldPassword = reset, NewPassword = "second" })).StatusCode);
         await factory.LoginAsync("driver", "second");
-        var wrongOld = await driver.PutAsJsonAsync("/api/v1/application-users/change-password", new { OldPassword = "password", NewPassword = "third" });
+        var wrongOld = await driver.PutAsJsonAsync("/api/v1/application-users/change-password", new { OldPassword = reset, NewPassword = "third" });
         Assert.Equal(HttpStatusCode.UnprocessableEntity, wrongOld.StatusCode);
     }
 

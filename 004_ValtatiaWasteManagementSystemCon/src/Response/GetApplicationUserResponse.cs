@@ -1,15 +1,13 @@
 namespace Valtatia.WasteManagementSystem.Contracts.v1.Response;
 
 /// <summary>
-/// One user with their permissions; the password field holds the stored hash.
+/// One user with their permissions; the password hash is never sent.
 /// </summary>
 public class GetApplicationUserResponse
 {
     public int Id { get; set; }
 
     public string Username { get; set; }
-
-    public string HashedPassword { get; set; }
 
     public bool Active { get; set; }
 

@@ -5,6 +5,7 @@ using Valtatia.WasteManagementSystem.Domain;
 using Valtatia.WasteManagementSystem.Services;
 using Microsoft.EntityFrameworkCore;
 using System.Net;
+using System.Security.Cryptography;
 
 namespace Valtatia.WasteManagementSystem.Commands.V1;
 
@@ -12,6 +13,12 @@ public class ResetApplicationUserPasswordCommand(WasteManagementSystemContext db
 {
     private readonly WasteManagementSystemContext _dbContext = dbContext;
     private int _id;
+
+    /// <summary>
+    /// The random password that DispatchAsync sets, for the administrator to hand to the user.
+    /// </summary>
+    public string NewPassword { get; private set; }
+
     public void SetParameters(int id)
     {
         _id = id;
@@ -28,7 +35,8 @@ public class ResetApplicationUserPasswordCommand(WasteManagementSystemContext db
             throw new ClientException("Bad request");
         }
 
-        user.HashedPassword = AuthService.HashPassword(user, "password");
+        NewPassword = RandomNumberGenerator.GetHexString(16, true);
+        user.HashedPassword = AuthService.HashPassword(user, NewPassword);
         
 
         return await _dbContext.SaveChangesAsync() > 0

@@ -43,9 +43,17 @@ public class ApplicationUsersController(ICommandDispatcher commandDispatcher, IQ
     [HttpDelete("application-users/{id:int}")]
     public Task<IActionResult> Delete(int id) => Command<DeleteApplicationUserCommand>(c => c.SetParameters(id));
 
+    /// <summary>
+    /// Answers the new random password, which the administrator hands to the user.
+    /// </summary>
     [Authorize("CanAdministerUsers")]
     [HttpPut("application-users/{id:int}/reset-password")]
-    public Task<IActionResult> ResetPassword(int id) => Command<ResetApplicationUserPasswordCommand>(c => c.SetParameters(id));
+    public async Task<IActionResult> ResetPassword(int id)
+    {
+        ResetApplicationUserPasswordCommand command = null;
+        var result = await Command<ResetApplicationUserPasswordCommand>(c => (command = c).SetParameters(id));
+        return result is OkResult ? Ok(new { Password = command.NewPassword }) : result;
+    }
 
     [Authorize("CanAdministerUsers")]
     [HttpGet("permissions")]

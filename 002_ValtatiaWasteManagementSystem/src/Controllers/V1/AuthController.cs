@@ -12,7 +12,7 @@ public class AuthController(ICommandDispatcher commandDispatcher, IQueryDispatch
     : V1ControllerBase(commandDispatcher, queryDispatcher)
 {
     /// <summary>
-    /// The password that a reset gives must be changed after logging in with it.
+    /// The seeded administrator's default password must be changed after logging in with it.
     /// </summary>
     [AllowAnonymous]
     [HttpPost("auth/login")]

@@ -27,13 +27,15 @@ namespace Valtatia.WasteManagementSystem.Queries.V1
         public async Task<GetApplicationUserResponse?> DispatchAsync()
         {
             // The query is read-only and untracked, and it returns null when no user has the id.
-            var user = await _dbContext.ApplicationUsers.AsNoTracking().FirstOrDefaultAsync(x => x.Id == _id);
-            // The hashed password is included in the response, so callers see it.
+            var user = await _dbContext.ApplicationUsers.AsNoTracking()
+                .Include(x => x.ApplicationUserPermissions).ThenInclude(x => x.Permission)
+                .FirstOrDefaultAsync(x => x.Id == _id);
+            // The hashed password stays out of the response.
             return user == null ? null : new GetApplicationUserResponse
             {
                 Id = user.Id,
                 Username = user.Username,
-                HashedPassword = user.HashedPassword,
+                Permissions = user.ApplicationUserPermissions.Select(up => new GetPermissionResponse { Id = up.PermissionId, Label = up.Permission.Label }).ToList(),
                 Active = user.Active
             };
         }
