@@ -50,6 +50,10 @@ public class RuleTests
         Assert.True((await forklifts.ValidateAsync(new Forklift { Rfid = "bb", TenantId = _tenant.Id })).IsValid);
         Assert.Contains("An active forklift with that RFID already exists", Messages(await forklifts.ValidateAsync(new Forklift { Rfid = "cc", TenantId = _tenant.Id })));
         Assert.Contains("An active forklift with that RFID already exists.", Messages(await bins.ValidateAsync(new WasteBin { Rfid = "cc", ShortCode = "new", BinColourId = null })));
+        // Tags clash as the readings match them, ignoring case and colons.
+        Assert.Contains("An active waste bin with that RFID already exists", Messages(await forklifts.ValidateAsync(new Forklift { Rfid = "A:A", TenantId = _tenant.Id })));
+        Assert.Contains("An active forklift with that RFID already exists", Messages(await forklifts.ValidateAsync(new Forklift { Rfid = "C:C", TenantId = _tenant.Id })));
+        Assert.Contains("An active forklift with that RFID already exists.", Messages(await bins.ValidateAsync(new WasteBin { Rfid = "C:C", ShortCode = "new", BinColourId = null })));
     }
 
     [Fact]
@@ -100,6 +104,11 @@ public class RuleTests
         await Create();
         await Create();
         Assert.Equal(1, _db.WasteItems.Count(i => i.WasteBinId == bin.Id));
+        var twice = AddBin("g2", "B-g2");
+        request = new CreateWasteItemsRequest { WasteItems = [new CreateWasteItemRequest { ArrivalTime = DateTimeOffset.Now, WasteBinId = twice.Id }, new CreateWasteItemRequest { ArrivalTime = DateTimeOffset.Now, WasteBinId = twice.Id }] };
+        await Create();
+        Assert.Equal(1, _db.WasteItems.Count(i => i.WasteBinId == twice.Id));
+        request = new CreateWasteItemsRequest { WasteItems = [new CreateWasteItemRequest { ArrivalTime = DateTimeOffset.Now, WasteBinId = bin.Id }] };
 
         _db.WasteItems.Single(i => i.WasteBinId == bin.Id).ProcessedTime = DateTimeOffset.Now;
         _db.SaveChanges();

@@ -17,17 +17,18 @@ public class ForkliftValidator : ValtatiaValidatorBase<Forklift>
             .MustAsync(async (tenantId, _) => await dbContext.Tenants.FirstOrDefaultAsync(x => x.Id == tenantId) != null)
             .WithMessage("Tenant does not exist.");
 
-        // The forklift's own Id is excluded, so re-saving it with an unchanged tag passes;
-        // inactive forklifts may share a tag.
+        // Tags are compared as RFID matching compares them, ignoring case and colons. The
+        // forklift's own Id is excluded, so re-saving it with an unchanged tag passes; inactive
+        // forklifts may share a tag.
         RuleFor(x => x.Rfid)
             .MustAsync(async (rfid, _) => await dbContext.Forklifts
-                .FirstOrDefaultAsync(f => f.Rfid == rfid && f.Active == true && f.Id != ValidationContext.InstanceToValidate.Id) == null)
+                .FirstOrDefaultAsync(f => f.Rfid != null && f.Rfid.ToUpper().Replace(":", "") == rfid.ToUpper().Replace(":", "") && f.Active == true && f.Id != ValidationContext.InstanceToValidate.Id) == null)
             .WithMessage("An active forklift with that RFID already exists");
         // Forklifts and bins share one RFID space, so a tag held by an active bin is refused as
         // well.
         RuleFor(x => x.Rfid)
             .MustAsync(async (rfid, _) => await dbContext.WasteBins
-                .FirstOrDefaultAsync(b => b.Rfid == rfid && b.Active == true) == null)
+                .FirstOrDefaultAsync(b => b.Rfid != null && b.Rfid.ToUpper().Replace(":", "") == rfid.ToUpper().Replace(":", "") && b.Active == true) == null)
             .WithMessage("An active waste bin with that RFID already exists");
     }
 }

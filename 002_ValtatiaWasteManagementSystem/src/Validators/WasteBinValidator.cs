@@ -14,17 +14,20 @@ public class WasteBinValidator : ValtatiaValidatorBase<WasteBin>
         RuleFor(x => x.BinColourId)
             .NotNull().WithMessage("You must provide a Bin Colour.");
         RuleFor(x => x.Rfid).NotEmpty().WithMessage("You must provide an RFID.");
-        // The bin's own Id is excluded, so updates keep their tag; only active bins count as
-        // clashes.
+        // Tags are compared as RFID matching compares them, ignoring case and colons; a missing
+        // tag gets only the message above. The bin's own Id is excluded, so updates keep their
+        // tag; only active bins count as clashes.
         RuleFor(x => x.Rfid)
             .MustAsync(async (rfid, _) => await dbContext.WasteBins
-                .FirstOrDefaultAsync(b => b.Rfid == rfid && b.Active == true && b.Id != ValidationContext.InstanceToValidate.Id) == null)
-            .WithMessage("An active waste bin with that RFID already exists.");
+                .FirstOrDefaultAsync(b => b.Rfid != null && b.Rfid.ToUpper().Replace(":", "") == rfid.ToUpper().Replace(":", "") && b.Active == true && b.Id != ValidationContext.InstanceToValidate.Id) == null)
+            .WithMessage("An active waste bin with that RFID already exists.")
+            .When(x => x.Rfid is not null);
         // A tag held by an active forklift is also refused, since both share one RFID space.
         RuleFor(x => x.Rfid)
             .MustAsync(async (rfid, _) => await dbContext.Forklifts
-                .FirstOrDefaultAsync(f => f.Rfid == rfid && f.Active == true) == null)
-            .WithMessage("An active forklift with that RFID already exists.");
+                .FirstOrDefaultAsync(f => f.Rfid != null && f.Rfid.ToUpper().Replace(":", "") == rfid.ToUpper().Replace(":", "") && f.Active == true) == null)
+            .WithMessage("An active forklift with that RFID already exists.")
+            .When(x => x.Rfid is not null);
         RuleFor(x => x.ShortCode).NotEmpty().WithMessage("You must provide a Short Code.");
         // Short codes must be unique across all bins, active or not, except the bin itself.
         RuleFor(x => x.ShortCode)

@@ -59,8 +59,10 @@ public class CreateWasteItemsCommand : IDispatchableCommand
                 throw ClientException.CreateWithValidationResult(validationResult);
             }
 
-            // Don't create waste items where a row already exists with a bin id instance and it's not closed off
-            if (w.WasteBinId is null || _dbContext.WasteItems.FirstOrDefault(i => i.WasteBinId == w.WasteBinId && i.ProcessedTime == null && i.Active == true) is null)
+            // Don't create waste items where a row already exists with a bin id instance and it's not closed off,
+            // saved or added earlier in this batch
+            if (w.WasteBinId is null || (_dbContext.WasteItems.FirstOrDefault(i => i.WasteBinId == w.WasteBinId && i.ProcessedTime == null && i.Active == true) is null
+                && !_dbContext.WasteItems.Local.Any(i => i.WasteBinId == w.WasteBinId && i.ProcessedTime == null && i.Active == true)))
             { 
                 _dbContext.WasteItems.Add(w);
 
