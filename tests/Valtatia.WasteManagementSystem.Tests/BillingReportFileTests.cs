@@ -43,7 +43,7 @@ public class BillingReportFileTests
         string?[] Row(string label, params string[] columns) => columns.Select(c => rows.Values.Single(r => r.GetValueOrDefault("A") == label).GetValueOrDefault(c)).ToArray();
 
         // 01:30 and 13:30 stay apart; the two 01:30 General loads become one row.
-        Assert.Equal(["0130", "2", "20", "10"], [rows[17]["C"], rows[17]["N"], rows[17]["O"], rows[17]["U"]]);
+        Assert.Equal(["0130", "2", "20", "2", "10"], [rows[17]["C"], rows[17]["N"], rows[17]["O"], rows[17]["R"], rows[17]["V"]]);
         Assert.Equal(["1330", "1"], [rows[19]["C"], rows[19]["N"]]);
         Assert.Equal("Pallet", rows[21]["J"]);
 
@@ -51,5 +51,6 @@ public class BillingReportFileTests
         Assert.Equal(["3", "30", "6"], Row("Grand Total(KG)", "N", "O", "T"));
         Assert.Equal(["1", "3", "7"], Row("Grand Total(Pallets)", "N", "O", "T"));
         Assert.Equal(["2", "4", "22"], Row("Grand Total(Polystyrene Surcharge)", "N", "O", "T"));
+        Assert.Equal(DateTime.Now.ToString("dddd, d MMMM yyyy"), rows.Values.Last()["B"]);
     }
 }

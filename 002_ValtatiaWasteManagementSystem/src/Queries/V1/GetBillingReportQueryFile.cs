@@ -111,8 +111,8 @@ public class GetBillingReportQueryFile(WasteManagementSystemContext dbContext) :
                 SetMergedCells(worksheetPart, row, "J", "M", item.WasteType);
                 SetMergedCells(worksheetPart, row, "N", "N", item.NumberOfLoads.ToString());
                 SetMergedCells(worksheetPart, row, "O", "Q", (item.RecordedWeight ?? 0).ToString());
-                SetMergedCells(worksheetPart, row, "R", "T", item.StandardCharge.ToString());
-                SetMergedCells(worksheetPart, row, "U", "Y", item.DisposalCharge.ToString());
+                SetMergedCells(worksheetPart, row, "R", "U", item.StandardCharge.ToString());
+                SetMergedCells(worksheetPart, row, "V", "Y", item.DisposalCharge.ToString());
                 row += 2;
             }
 
@@ -200,7 +200,7 @@ public class GetBillingReportQueryFile(WasteManagementSystemContext dbContext) :
                 "Important note: All waste load date/ times displayed are processing times, not delivery times." +
                 "\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t\t");
             row += 1;
-            SetMergedCells(worksheetPart, row, "B", "K", "Tuesday, 2 June 2026");
+            SetMergedCells(worksheetPart, row, "B", "K", DateTime.Now.ToString("dddd, d MMMM yyyy"));
             SetMergedCells(worksheetPart, row, "M", "Y", "Page 1 of 1");
         }
 
