@@ -46,7 +46,15 @@ namespace Valtatia.WasteManagementSystem.RfidProcessing
                 var hubContext = scope.ServiceProvider.GetRequiredService<IHubContext<ActivityHub>>();
                 var agingList = scope.ServiceProvider.GetRequiredService<IAgingList>();
                 var creator = new RfidEventCreator(context, hubContext, agingList, _logger, automationMode);
-                await creator.CreateRfidEvents();
+                // A failed audit is logged and the next pass tries again.
+                try
+                {
+                    await creator.CreateRfidEvents();
+                }
+                catch (Exception ex)
+                {
+                    _logger.Error(ex, "RfidActivityDetectionService failed to create RFID events");
+                }
                 // The delay ignores stoppingToken, so shutdown can wait up to one full interval.
                 await Task.Delay(delaySecs * 1000);
             }

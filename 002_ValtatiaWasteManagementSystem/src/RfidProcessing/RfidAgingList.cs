@@ -111,8 +111,11 @@ namespace Valtatia.WasteManagementSystem.RfidProcessing
 
         public List<string> GetList()
         {
-            // Reads _readings without the lock, so it can run concurrently with Register or Audit.
-            return _readings.Where(kvp => kvp.Value.State == TagState.Present).Select(kvp => kvp.Key).ToList();
+            // Taken under the lock, so Register and Audit cannot change _readings while it is read.
+            _lock.WaitOne();
+            var list = _readings.Where(kvp => kvp.Value.State == TagState.Present).Select(kvp => kvp.Key).ToList();
+            _lock.ReleaseMutex();
+            return list;
         }
 
         public Dictionary<string, RfidTagReadings> GetReadingsDebug()

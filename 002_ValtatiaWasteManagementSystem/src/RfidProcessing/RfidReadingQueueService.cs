@@ -53,19 +53,18 @@ namespace Valtatia.WasteManagementSystem.RfidProcessing
                 {
                     rawReadings.Add(reading);
                 }
-                // Keeps one reading per raw tag string, the strongest one; on equal strength the
+                // Keeps one reading per normalised tag, the strongest one; on equal strength the
                 // first seen wins.
                 var uniqueReadings = new Dictionary<string, RfidReading>();
                 rawReadings.ForEach(r =>
                 {
-                    if (!uniqueReadings.ContainsKey(r.Rfid) || uniqueReadings[r.Rfid].Strength < r.Strength)
+                    var rfid = NormaliseMAC(r.Rfid);
+                    if (!uniqueReadings.ContainsKey(rfid) || uniqueReadings[rfid].Strength < r.Strength)
                     {
-                        uniqueReadings[r.Rfid] = r;
+                        uniqueReadings[rfid] = r;
                     }
                 });
 
-                // Deduplication runs on the raw strings, so two spellings of the same MAC survive
-                // as separate entries until normalised.
                 var readings = uniqueReadings.Values.ToList();
 
                 readings.ForEach(r =>
@@ -81,15 +80,14 @@ namespace Valtatia.WasteManagementSystem.RfidProcessing
 
                 assets.Forklifts.ToList().ForEach(f =>
                 {
-                    var reading = readings.FirstOrDefault(r => r.Rfid == f.Rfid);
+                    // Matched ignoring case, as the lookup's database collation matches it.
+                    var reading = readings.FirstOrDefault(r => string.Equals(r.Rfid, f.Rfid, StringComparison.OrdinalIgnoreCase));
                     WriteReadingDetectedLog("Forklift", f.Registration, reading);
-                    // An asset's Rfid must equal a normalised reading's Rfid exactly; a case
-                    // mismatch leaves reading null.
                     agingList.Register(f.Rfid, RfidType.Forklift, reading.Strength);
                 });
                 assets.WasteBins.ToList().ForEach(b =>
                 {
-                    var reading = readings.FirstOrDefault(r => r.Rfid == b.Rfid);
+                    var reading = readings.FirstOrDefault(r => string.Equals(r.Rfid, b.Rfid, StringComparison.OrdinalIgnoreCase));
                     WriteReadingDetectedLog("WasteBin", b.ShortCode, reading);
                     agingList.Register(b.Rfid, RfidType.WasteBin, reading.Strength);
                 });

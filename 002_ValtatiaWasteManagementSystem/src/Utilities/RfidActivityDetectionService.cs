@@ -47,7 +47,15 @@ public class RfidActivityDetectionService : BackgroundService
             if (enableWasteItemAutomation)
             {
                 var _rfidEventCreator = new RfidEventCreator(_dbContext, _hubContext, _agingList, _logger);
-                await _rfidEventCreator.CreateRfidEvents();
+                // A failed audit is logged and the next pass tries again.
+                try
+                {
+                    await _rfidEventCreator.CreateRfidEvents();
+                }
+                catch (Exception ex)
+                {
+                    _logger.Error(ex, "RfidActivityDetectionService failed to create RFID events");
+                }
             }
             else
             {

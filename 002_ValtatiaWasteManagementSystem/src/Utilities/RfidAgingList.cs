@@ -118,7 +118,10 @@ public class RfidAgingList : IAgingList
 
     public List<string> GetList()
     {
-        // Reads the dictionary without taking the mutex.
-        return _dict.Keys.ToList();
+        // Taken under the mutex, so Register and Audit cannot change the dictionary while it is read.
+        _lock.WaitOne();
+        var list = _dict.Keys.ToList();
+        _lock.ReleaseMutex();
+        return list;
     }
 }

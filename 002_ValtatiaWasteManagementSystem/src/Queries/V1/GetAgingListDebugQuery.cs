@@ -62,7 +62,7 @@ namespace Valtatia.WasteManagementSystem.Queries.V1
                     var bin = wasteBinLookup.FirstOrDefault(w => w.Rfid == rfid);
                     if (bin != null)
                     {
-                        description = $"{bin.BinColour.Name}-{bin.ShortCode}";
+                        description = $"{bin.BinColour?.Name}-{bin.ShortCode}";
                     }
                 }
                 // Readings are taken for the current moment, giving 60 slots with null where there
