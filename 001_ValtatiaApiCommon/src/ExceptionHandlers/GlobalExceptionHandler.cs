@@ -52,7 +52,7 @@ public class GlobalExceptionHandler : IExceptionHandler
                 LogForRequestContext(httpContext.Request)
                     .Error(exception, ExceptionMessageTemplate,
                         httpContext.Request.Method, httpContext.Request.Path,
-                        HttpStatusCode.InternalServerError, exception.Message);
+                        (int)HttpStatusCode.InternalServerError, exception.Message);
 
                 break;
         }
