@@ -1,5 +1,3 @@
-using Serilog;
-
 namespace Valtatia.WasteManagementSystem.RfidProcessing;
 
 /// <summary>
@@ -10,10 +8,4 @@ public enum AuditResult
 	NoChange = 0,
 	Arrived = 1,
 	Departed = 2
-}
-
-public enum TagState
-{
-	Present = 0,
-	Absent = 1
 }
