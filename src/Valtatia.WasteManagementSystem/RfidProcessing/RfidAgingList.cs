@@ -78,12 +78,12 @@ namespace Valtatia.WasteManagementSystem.RfidProcessing
             {
                 foreach (var (rfid, rfidTagReadings) in _readings)
                 {
-                    var deviceTypesAudit = rfidTagReadings.Audit();
-                    if (deviceTypesAudit == AuditResult.Arrived)
+                    var auditResult = rfidTagReadings.Audit();
+                    if (auditResult == AuditResult.Arrived)
                     {
                         arrivals.Add(rfid);
                     }
-                    else if (deviceTypesAudit == AuditResult.Departed)
+                    else if (auditResult == AuditResult.Departed)
                     {
                         departures.Add(rfid);
                     }

@@ -1,6 +1,6 @@
 using Microsoft.AspNetCore.Identity;
 using Microsoft.EntityFrameworkCore;
-using Micro = Microsoft.IdentityModel.Tokens;
+using Microsoft.IdentityModel.Tokens;
 using Microsoft.Extensions.Configuration;
 using System;
 using System.Collections.Generic;
@@ -57,8 +57,8 @@ namespace Valtatia.WasteManagementSystem.Services
 
 			// The signing key is the UTF-8 bytes of JwtSettings:Token; a missing setting throws
 			// here, at login time rather than at startup.
-			var key = new Micro.SymmetricSecurityKey(Encoding.UTF8.GetBytes(_config.GetValue<string>("JwtSettings:Token")!));
-            var credentials = new Micro.SigningCredentials(key, Micro.SecurityAlgorithms.HmacSha512);
+			var key = new SymmetricSecurityKey(Encoding.UTF8.GetBytes(_config.GetValue<string>("JwtSettings:Token")!));
+            var credentials = new SigningCredentials(key, SecurityAlgorithms.HmacSha512);
 
             var issuer = _config.GetValue<string>("JwtSettings:Issuer");
             var audience = _config.GetValue<string>("JwtSettings:Audience");
@@ -86,13 +86,12 @@ namespace Valtatia.WasteManagementSystem.Services
 		}
 
         /// <summary>
-        /// The second argument is the plain password supplied at login, checked against
-        /// user.HashedPassword.
+        /// Checks a plain password, as supplied at login, against user.HashedPassword.
         /// </summary>
-        public static bool VerifyPassword(ApplicationUser user, string passwordHash)
+        public static bool VerifyPassword(ApplicationUser user, string password)
         {
 			var hasher = new PasswordHasher<ApplicationUser>();
-			return hasher.VerifyHashedPassword(user, user.HashedPassword, passwordHash) != PasswordVerificationResult.Failed;
+			return hasher.VerifyHashedPassword(user, user.HashedPassword, password) != PasswordVerificationResult.Failed;
 		}
     }
 

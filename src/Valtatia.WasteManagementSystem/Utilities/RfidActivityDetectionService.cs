@@ -37,20 +37,20 @@ public class RfidActivityDetectionService : BackgroundService
 
             using IServiceScope scope = _scopeProvider.CreateScope();
 
-            var _dbContext = scope.ServiceProvider.GetRequiredService<WasteManagementSystemContext>();
-            var _hubContext = scope.ServiceProvider.GetRequiredService<IHubContext<ActivityHub>>();
-            var _agingList = scope.ServiceProvider.GetRequiredService<IAgingList>();
+            var dbContext = scope.ServiceProvider.GetRequiredService<WasteManagementSystemContext>();
+            var hubContext = scope.ServiceProvider.GetRequiredService<IHubContext<ActivityHub>>();
+            var agingList = scope.ServiceProvider.GetRequiredService<IAgingList>();
 
             // Read on every pass, so automation can be switched on or off without restarting.
             bool enableWasteItemAutomation = _configuration.GetValue<bool>("AgingListSettings:EnableWasteItemAutomation");
 
             if (enableWasteItemAutomation)
             {
-                var _rfidEventCreator = new RfidEventCreator(_dbContext, _hubContext, _agingList, _logger);
+                var rfidEventCreator = new RfidEventCreator(dbContext, hubContext, agingList, _logger);
                 // A failed audit is logged and the next pass tries again.
                 try
                 {
-                    await _rfidEventCreator.CreateRfidEvents();
+                    await rfidEventCreator.CreateRfidEvents();
                 }
                 catch (Exception ex)
                 {
@@ -60,7 +60,7 @@ public class RfidActivityDetectionService : BackgroundService
             else
             {
                 // get the data from the aging list but do not create arrival or departure events
-                _agingList.Audit();
+                agingList.Audit();
             }
 
             // The cancellable delay throws on shutdown, so the stop message below is reached only

@@ -71,9 +71,9 @@ public class RfidEventCreator
 
             // The message is sent before the command runs, so screens show the arrival even if
             // creating the waste items fails.
-            var mssg = await GetActivityMessage("ARRIVED", tenantId, request.WasteItems.Select(i => i.WasteBinId!.Value).ToList());
+            var message = await GetActivityMessage("ARRIVED", tenantId, request.WasteItems.Select(i => i.WasteBinId!.Value).ToList());
 
-            await _hubContext.Clients.All.SendAsync("WasteActivity", mssg);
+            await _hubContext.Clients.All.SendAsync("WasteActivity", message);
             await cmd.DispatchAsync();
         }
 
@@ -104,9 +104,9 @@ public class RfidEventCreator
                 _logger.Error("Bins " + string.Join(", ", audit.WasteBins.Select(b => b.Id).ToArray()) + " departed but no forklift was identified");
             }
 
-            var mssg = await GetActivityMessage("DEPARTED", tenantId, audit.WasteBins.Select(i => i.Id).ToList());
+            var message = await GetActivityMessage("DEPARTED", tenantId, audit.WasteBins.Select(i => i.Id).ToList());
 
-            await _hubContext.Clients.All.SendAsync("WasteActivity", mssg);
+            await _hubContext.Clients.All.SendAsync("WasteActivity", message);
         }
 
     }

@@ -17,7 +17,7 @@ namespace Valtatia.WasteManagementSystem.Commands.V1
 	public class UpdateWasteTypeCommand : Api.Common.CQRS.Commands.IDispatchableCommand
 	{
 		private readonly List<CommandResultError> _patchErrorResults;
-		private readonly IValidator<WasteType> _WasteTypeUpdateValidator;
+		private readonly IValidator<WasteType> _wasteTypeUpdateValidator;
 		private readonly WasteManagementSystemContext _dbContext;
 		private JsonPatchDocument _jsonPatchDocument;
 		private int _id;
@@ -25,7 +25,7 @@ namespace Valtatia.WasteManagementSystem.Commands.V1
 		public UpdateWasteTypeCommand(WasteManagementSystemContext dbContext, [FromKeyedServices("WasteTypeUpdateValidator")] IValidator<WasteType> validator)
 		{
 			_dbContext = dbContext;
-			_WasteTypeUpdateValidator = validator;
+			_wasteTypeUpdateValidator = validator;
 			_patchErrorResults = new List<CommandResultError>();
 		}
 
@@ -37,16 +37,16 @@ namespace Valtatia.WasteManagementSystem.Commands.V1
 
 		public async Task<CommandResult> DispatchAsync()
 		{
-			var WasteType = await _dbContext.WasteTypes.FirstOrDefaultAsync(x => x.Id == _id);
+			var wasteType = await _dbContext.WasteTypes.FirstOrDefaultAsync(x => x.Id == _id);
 
-			if (WasteType == null)
+			if (wasteType == null)
 			{
 				return CommandResult.Fail(new RequestError($"Waste Type with Id {_id} was not updated it was not found.", HttpStatusCode.NotFound));
 			}
 
 			// Patch errors are collected rather than thrown, so every failing operation is
 			// reported together before validation runs.
-			_jsonPatchDocument.ApplyTo(WasteType, error => _patchErrorResults.Add(new PatchRequestError($"WasteTypeId {WasteType.Id} {error.ErrorMessage}")));
+			_jsonPatchDocument.ApplyTo(wasteType, error => _patchErrorResults.Add(new PatchRequestError($"WasteTypeId {wasteType.Id} {error.ErrorMessage}")));
 
 			if (_patchErrorResults.Count > 0)
 			{
@@ -55,7 +55,7 @@ namespace Valtatia.WasteManagementSystem.Commands.V1
 
 			// Validation runs on the patched entity, so rules see the final state, not the
 			// request.
-			var result = await _WasteTypeUpdateValidator.ValidateAsync(WasteType);
+			var result = await _wasteTypeUpdateValidator.ValidateAsync(wasteType);
 
 			if (!result.IsValid)
 			{
@@ -66,7 +66,7 @@ namespace Valtatia.WasteManagementSystem.Commands.V1
 			// reported as NotModified.
 			return await _dbContext.SaveChangesAsync() > 0
 				? CommandResult.Ok()
-				: CommandResult.Fail(new RequestError($"Waste Type with Id {WasteType.Id} was not updated.", HttpStatusCode.NotModified));
+				: CommandResult.Fail(new RequestError($"Waste Type with Id {wasteType.Id} was not updated.", HttpStatusCode.NotModified));
 		}
 	}
 }

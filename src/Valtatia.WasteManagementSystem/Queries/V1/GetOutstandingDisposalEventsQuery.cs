@@ -62,7 +62,7 @@ public class GetOutstandingDisposalEventsQuery(WasteManagementSystemContext dbCo
                         Id = x.FinalisedById,
                         Username = x.FinalisedBy.Username
                     },
-                    WasteItems = GetWasteItemTypeResponse(x.WasteItems),
+                    WasteItems = GetWasteItemResponses(x.WasteItems),
                     Tenant = new GetDisposalEventsResponse.TenantResponse()
                     {
                         Id = x.TenantId,
@@ -77,7 +77,7 @@ public class GetOutstandingDisposalEventsQuery(WasteManagementSystemContext dbCo
         return response;
     }
 
-    private static GetDisposalEventsResponse.WasteItemResponse[] GetWasteItemTypeResponse(List<WasteItem> wasteItems)
+    private static GetDisposalEventsResponse.WasteItemResponse[] GetWasteItemResponses(List<WasteItem> wasteItems)
     {
         var wasteItemResponses = wasteItems.Select(x => new GetDisposalEventsResponse.WasteItemResponse()
         {
