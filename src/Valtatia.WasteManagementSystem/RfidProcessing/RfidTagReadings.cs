@@ -63,8 +63,7 @@ namespace Valtatia.WasteManagementSystem.RfidProcessing
 
         public DateTimeOffset LastRegistration()
         {
-            var lastKey = History.Keys.Max();
-            return lastKey;
+            return History.Keys.Max();
         }
 
         public AuditResult Audit()

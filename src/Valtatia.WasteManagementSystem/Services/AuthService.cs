@@ -68,9 +68,7 @@ namespace Valtatia.WasteManagementSystem.Services
             var token = new JwtSecurityToken(issuer, audience, claims, expires: DateTime.UtcNow.AddDays(expiryDays),
                 signingCredentials: credentials);
 
-            var jwt = new JwtSecurityTokenHandler().WriteToken(token);
-
-            return jwt;
+            return new JwtSecurityTokenHandler().WriteToken(token);
         }
 
         public static string HashPassword(ApplicationUser user, string password)

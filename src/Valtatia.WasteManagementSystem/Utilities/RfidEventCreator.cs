@@ -47,7 +47,7 @@ public class RfidEventCreator
         {
             // A tenant is assigned only when exactly one forklift arrived in the same audit; zero
             // or two or more forklifts leave it null.
-            int? tenantId = audit.Forklifts.Count() == 1 ? audit.Forklifts.First().TenantId : (int?)null;
+            int? tenantId = audit.Forklifts.Count() == 1 ? audit.Forklifts.First().TenantId : null;
 
             if (!tenantId.HasValue)
             {
@@ -58,7 +58,7 @@ public class RfidEventCreator
             {
                 WasteItems = audit.WasteBins.Select(b => new CreateWasteItemRequest
                 {
-                    WasteBinId = (b.Id),
+                    WasteBinId = b.Id,
                     TenantId = tenantId,
                     Comment = "Received automatically",
                     ArrivalTime = DateTimeOffset.Now

@@ -36,8 +36,6 @@ public class RfidActivityMessage
         var tags = WasteBins.Select(b => $"{b.BinColour.Name}-{b.ShortCode}").ToArray();
 
         // Bins are joined with ", "; an empty list leaves the bin part blank.
-        var logString = $"{Event} Forklift: {ForkliftRegistration}; Tenant: {TenantShortName}; Waste Bins: {string.Join(", ", tags)}";
-
-        return logString;
+        return $"{Event} Forklift: {ForkliftRegistration}; Tenant: {TenantShortName}; Waste Bins: {string.Join(", ", tags)}";
     }
 }

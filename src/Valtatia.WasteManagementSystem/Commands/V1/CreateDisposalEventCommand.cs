@@ -41,11 +41,9 @@ public class CreateDisposalEventCommand(WasteManagementSystemContext dbContext, 
         
         _dbContext.DisposalEvents.Add(disposalEvent);
 
-        var changes = await _dbContext.SaveChangesAsync() > 0
+        return await _dbContext.SaveChangesAsync() > 0
             ? Result.Ok()
             : Result.Fail(new RequestError("Disposal Event was not created.", HttpStatusCode.NotModified));
-
-        return changes;
     }
 
     private List<WasteItem> BuildWasteItemsGraph(CreateDisposalEventRequest.WasteItemRequest[]? wasteItemRequests)

@@ -38,11 +38,9 @@ public class IssueWasteBinsCommand(WasteManagementSystemContext dbContext) : IDi
             b.DateIssued = issuedTime;
            
         });
-        CommandResult commandResult = await _dbContext.SaveChangesAsync() > 0
+        return await _dbContext.SaveChangesAsync() > 0
               ? CommandResult.Ok()
               : CommandResult.Fail(new RequestError("Waste Type was not created.", HttpStatusCode.NotModified));
-
-        return commandResult;
 
     }
 }

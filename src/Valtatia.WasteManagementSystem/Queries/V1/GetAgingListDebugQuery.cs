@@ -11,9 +11,9 @@ namespace Valtatia.WasteManagementSystem.Queries.V1
     {
         private WasteManagementSystemContext _dbContext;
 
-        private Valtatia.WasteManagementSystem.RfidProcessing.IAgingList _agingList;
+        private IAgingList _agingList;
 
-        public GetAgingListDebugQuery(WasteManagementSystemContext dbContext, Valtatia.WasteManagementSystem.RfidProcessing.IAgingList agingList)
+        public GetAgingListDebugQuery(WasteManagementSystemContext dbContext, IAgingList agingList)
         {
             _dbContext = dbContext;
             _agingList = agingList;

@@ -43,7 +43,7 @@ public class GetOutstandingDisposalEventsQuery(WasteManagementSystemContext dbCo
             .AsNoTracking()
             .ToArrayAsync();
 
-        var response = new GetDisposalEventsResponse()
+        return new GetDisposalEventsResponse()
         {
             DisposalEvents = [.. disposalEventWithItems.Select(x =>
                 new GetDisposalEventsResponse.DisposalEventResponse
@@ -73,8 +73,6 @@ public class GetOutstandingDisposalEventsQuery(WasteManagementSystemContext dbCo
                     }
                 })]
         };
-
-        return response;
     }
 
     private static GetDisposalEventsResponse.WasteItemResponse[] GetWasteItemResponses(List<WasteItem> wasteItems)
