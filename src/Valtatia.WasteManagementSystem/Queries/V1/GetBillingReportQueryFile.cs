@@ -22,8 +22,8 @@ public class GetBillingReportQueryFile(WasteManagementSystemContext dbContext) :
     {
         _startDate = startDate.Date;
         // The end is stored as midnight after the chosen day, so the range is exclusive. For
-        // example, 1 Mar to 31 Mar gives an end of 1 Apr 00:00, and line 84 subtracts the day
-        // again for display.
+        // example, 1 Mar to 31 Mar gives an end of 1 Apr 00:00, and the Duration cell subtracts
+        // the day again for display.
         _endDate = endDate.Date.AddDays(1);
         _results = results;
     }
@@ -38,7 +38,7 @@ public class GetBillingReportQueryFile(WasteManagementSystemContext dbContext) :
         {
             // Rows are merged only when the processed date, the 24-hour hour-minute text, lease, client
             // and waste type all match. The key is built from the raw ProcessedTime, while the
-            // sheet shows the local time (line 98).
+            // sheet's Date and Time cells show the local time.
             var key = string.Join("|",
                 r.ProcessedTime.ToString("dd/MM/yyy"),
                 r.ProcessedTime.ToString("HHmm"),
