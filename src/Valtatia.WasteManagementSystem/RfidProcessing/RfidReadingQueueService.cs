@@ -58,21 +58,16 @@ namespace Valtatia.WasteManagementSystem.RfidProcessing
                 var uniqueReadings = new Dictionary<string, RfidReading>();
                 rawReadings.ForEach(r =>
                 {
-                    var rfid = NormaliseMAC(r.Rfid);
-                    if (!uniqueReadings.ContainsKey(rfid) || uniqueReadings[rfid].Strength < r.Strength)
+                    // Normalised here so the lookup and matching below compare against the
+                    // colon-separated form.
+                    r.Rfid = NormaliseMAC(r.Rfid);
+                    if (!uniqueReadings.ContainsKey(r.Rfid) || uniqueReadings[r.Rfid].Strength < r.Strength)
                     {
-                        uniqueReadings[rfid] = r;
+                        uniqueReadings[r.Rfid] = r;
                     }
                 });
 
                 var readings = uniqueReadings.Values.ToList();
-
-                readings.ForEach(r =>
-                {
-                    // Normalised here so the lookup and matching below compare against the
-                    // colon-separated form.
-                    r.Rfid = NormaliseMAC(r.Rfid);
-                });
 
                 // The query may return several assets for one tag, and each is registered
                 // separately.
